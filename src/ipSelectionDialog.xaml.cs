@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using static System.Collections.Specialized.BitVector32;
+using static DeviceAPP.APIServices;
+using Newtonsoft.Json;
+using System.Windows.Data;
+using System.ComponentModel;
+using System.Windows.Input;
+using DeviceAPP;
+using System.Windows.Media.Imaging;
+
+namespace DeviceAPP
+{
+    public partial class IpSelectionDialog : Window, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// The local-device list and the LAN list each get their own timer so one search can finish
+        /// while the other keeps animating.
+        /// </summary>
+        private DispatcherTimer dotAnimationTimer;
+        private DispatcherTimer dotAnimationTimer2;
+        private string statusText;
+        private string statusText2;
+        /// <summary>
+        /// Shared by both tick handlers, so when both timers run the dot counts step each other and
+        /// the dots may skip.
+        /// </summary>
+        private int dotCount;
+        private static bool debugPresent = false;
+
+        public string SelectedIpAddress { get; private set; }
+        public ObservableCollection<KeyValuePair<string, List<string>>> DetectedIpAddresses { get; private set; }
+        public ObservableCollection<KeyValuePair<string, string>> LocalDetectedIpAddresses { get; private set; }
+
+        private void AnimateDots()
+        {
+            // A fresh timer is made on every call without stopping the old one, so repeated calls
+            // leave earlier timers ticking and only the newest is stopped by StopAnimation.
+            dotCount = 0;
+            dotAnimationTimer = new DispatcherTimer();
+            dotAnimationTimer.Interval = TimeSpan.FromSeconds(1);
+            dotAnimationTimer.Tick += DotAnimationTimer_Tick;
+            dotAnimationTimer.Start();
+        }
+
+        private void AnimateDots2()
+        {
+            dotCount = 0;
+            dotAnimationTimer2 = new DispatcherTimer();
+            dotAnimationTimer2.Interval = TimeSpan.FromSeconds(1);
+            dotAnimationTimer2.Tick += DotAnimationTimer2_Tick;
+            dotAnimationTimer2.Start();
+        }
+
+        private void StopAnimation()
+        {
+            dotAnimationTimer?.Stop();
+            StatusText2 = "Local device found";
+        }
+        private void StopAnimation2()
+        {
+            dotAnimationTimer2?.Stop();
+            StatusText = "LAN devices found: " + DetectedIpAddresses.Count().ToString();
+        }
+
+        private void DotAnimationTimer_Tick(object sender, EventArgs e)
+        {
+            if (dotCount >= 3)
+            {
+                dotCount = 0;
+            }
+            // dotCount runs 0..2, giving one to three dots, e.g. 0 -> ".", 2 -> "...".
+            string dots = new string('.', dotCount + 1);
+            StatusText2 = "Searching for local device" + dots;
+            dotCount++;
+        }
+        private void DotAnimationTimer2_Tick(object sender, EventArgs e)
+        {
+            if (dotCount >= 3)
+            {
+                dotCount = 0;
+            }
+            string dots = new string('.', dotCount + 1);
+            StatusText = "Searching for devices on LAN" + dots;
+            dotCount++;
+        }
+        public string StatusText
+        {
+            get { return statusText; }
+            set
+            {
+                if (statusText != value)
+                {
+                    statusText = value;
+                    OnPropertyChanged(nameof(StatusText));
+                }
+            }
+        }
+
+        public string StatusText2
+        {
+            get { return statusText2; }
+            set
+            {
+                if (statusText2 != value)
+                {
+                    statusText2 = value;
+                    OnPropertyChanged(nameof(StatusText2));
+                }
+            }
+        }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+        public IpSelectionDialog(Dictionary<string, List<string>> detectedIpAddresses, Dictionary<string,string> ldia)
+        {
+            InitializeComponent();
+            // Both lists are copied into observable collections so later UpdateList calls refresh
+            // the list boxes without resetting ItemsSource.
+            DetectedIpAddresses = new ObservableCollection<KeyValuePair<string, List<string>>>(detectedIpAddresses);
+            LocalDetectedIpAddresses = new ObservableCollection<KeyValuePair<string, string>>(ldia);
+            AnimateDots();
+            AnimateDots2();
+            ipListBox.ItemsSource = DetectedIpAddresses;
+            ipListBox2.ItemsSource = LocalDetectedIpAddresses;
+            // Set last so the StatusText bindings resolve against this window; the timers started
+            // above only tick after the constructor returns, so their first text still shows.
+            DataContext = this;
+        }
+
+        private void OnSelectButtonClicked(object sender, RoutedEventArgs e)
+        {
+            // Exactly one list may hold a selection; the SelectionChanged handlers clear the other
+            // list, so both being set is not expected.
+            if(ipListBox.SelectedItem != null && ipListBox2.SelectedItem == null)
+            {
+                if (ipListBox.SelectedItem is KeyValuePair<string, List<string>> selectedPair)
+                {
+                    string selectedIpAddress = selectedPair.Value[0];
+                    SelectedIpAddress = "http://" + selectedIpAddress + ":3000";
+                    DialogResult = true;
+                }
+            }
+            else if(ipListBox2.SelectedItem != null && ipListBox.SelectedItem == null)
+            {
+                if (ipListBox2.SelectedItem is KeyValuePair<string, string> selectedPairs)
+                {
+                    // Local entries are used as stored, with no scheme or port added.
+                    string selectedIpAddresss = selectedPairs.Value;
+                    SelectedIpAddress = selectedIpAddresss;
+                    DialogResult = true;
+                }
+            }
+            else
+            {
+                if(ipListBox.SelectedItem != null && ipListBox2.SelectedItem != null)
+                {
+                    noSelectionClick rv = new noSelectionClick();
+                    rv.Show();
+                }
+                else
+                {
+                    doubleSelection ds = new doubleSelection();
+                    ds.Show();
+                }
+
+            }
+        }
+
+        private void OnCancelButtonClicked(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+        }
+
+        /// <summary>
+        /// Clears and refills rather than replacing the collection so the bound list box keeps its
+        /// source; an empty result restarts the searching animation.
+        /// </summary>
+        public async Task UpdateList(Dictionary<string, List<string>> LANDictionary)
+        {
+            DetectedIpAddresses.Clear();
+            foreach (var ip in LANDictionary)
+            {
+                DetectedIpAddresses.Add(ip);
+            }
+            if (DetectedIpAddresses.Count == 0)
+            {
+                // Invoke marshals the timer start to the UI thread, since DispatcherTimer ticks on
+                // the dispatcher that created it.
+                Application.Current.Dispatcher.Invoke(() => AnimateDots2());
+            }
+            else
+            {
+                Application.Current.Dispatcher.Invoke(() => StopAnimation2());
+            }
+        }
+        public async Task UpdateList2(Dictionary<string, string> ipAddresses)
+        {
+            LocalDetectedIpAddresses.Clear();
+            foreach (var ip in ipAddresses)
+            {
+                LocalDetectedIpAddresses.Add(ip);
+            }
+            if (LocalDetectedIpAddresses.Count == 0)
+            {
+                Application.Current.Dispatcher.Invoke(() => AnimateDots());
+            }
+            else
+            {
+                Application.Current.Dispatcher.Invoke(() => StopAnimation());
+            }
+        }
+
+        private void OnListBoxPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ListBox listBox = (ListBox)sender;
+            // Resolves the clicked element up to its ListBoxItem; clicks on empty space give null
+            // and fall through to normal handling.
+            var item = ItemsControl.ContainerFromElement(listBox, e.OriginalSource as DependencyObject) as ListBoxItem;
+
+            // Clicking an already selected item clears the selection, and marking the event
+            // handled stops the ListBox from reselecting it.
+            if (item != null && item.IsSelected)
+            {
+                listBox.SelectedItem = null;
+                e.Handled = true;
+            }
+        }
+
+        private void OnManualInputClicked(object sender, RoutedEventArgs e)
+        {
+            manualIPInput manip = new manualIPInput();
+            var result = manip.ShowDialog();
+            if (result == true)
+            {
+                // Close is used instead of DialogResult, so ShowDialog returns false here even
+                // though SelectedIpAddress is set.
+                SelectedIpAddress = manip.getManualIP();
+                Close();
+            }
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+
+            // Check if the left mouse button is pressed
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                // Initiate window dragging
+                DragMove();
+            }
+        }
+
+        private void ipListBox_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (ipListBox.SelectedItem != null && ipListBox2.SelectedItem == null)
+            {
+                if (ipListBox.SelectedItem is KeyValuePair<string, List<string>> selectedPair)
+                {
+                    string selectedIpAddress = selectedPair.Value[0];
+                    SelectedIpAddress = "http://" + selectedIpAddress + ":3000";
+                    DialogResult = true;
+                }
+            }
+        }
+
+        private void ipListBox2_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (ipListBox2.SelectedItem != null && ipListBox.SelectedItem == null)
+            {
+                if (ipListBox2.SelectedItem is KeyValuePair<string, string> selectedPairs)
+                {
+                    string selectedIpAddresss = selectedPairs.Value;
+                    SelectedIpAddress = selectedIpAddresss;
+                    DialogResult = true;
+                }
+            }
+        }
+
+        private void ipListBox2_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (ipListBox2.SelectedItem != null)
+            {
+                // Setting SelectedIndex to -1 raises the other list's SelectionChanged with a null
+                // item, which its null check ignores, so the two handlers do not loop.
+                ipListBox.SelectedIndex = -1; // Deselect the item from the first list box
+            }
+        }
+
+        private void ipListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (ipListBox.SelectedItem != null)
+            {
+                ipListBox2.SelectedIndex = -1; // Deselect the item from the second list box
+            }
+        }
+    }
+
+    public class ListToImageConverter : IValueConverter
+    {
+
+        
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Index 1 holds the picture name, e.g. "abc" -> "icuDeviceImages/abc.png"; entries
+            // with one element or an empty name show no image.
+            if (value is List<string> listValue && listValue.Count > 1)
+            {
+                if(listValue[1]!= "")
+                {
+                    string extractedString = listValue[1];
+
+                    string imagePath = @"icuDeviceImages/" + extractedString + ".png";
+
+                    return new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                }
+                else
+                {
+                    return null;
+                }
+            }
+
+            return null;
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
