@@ -124,13 +124,12 @@ namespace DeviceAPP
                         string message = Encoding.ASCII.GetString(receiveBuffer, 0, result.ReceivedBytes);
                         try
                         {
-                            // A valid announcement is stored under device_name as [ip, type]. The
-                            // duplicate check is on ip_address, not on the key, so a repeated name
-                            // simply overwrites its entry.
+                            // A valid announcement is stored under device_name as [ip, type]; a
+                            // repeated announcement leaves the list, and its selection, as they are.
                             deviceInformationIP responseObject = JsonSerializer.Deserialize<deviceInformationIP>(message);
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                if (!ldetectedNetworkDevices.ContainsKey(responseObject.ip_address))
+                                if (!ldetectedNetworkDevices.ContainsKey(responseObject.device_name))
                                 {
                                     ldetectedNetworkDevices[responseObject.device_name] = new List<string>
                                     {

@@ -55,12 +55,12 @@ namespace DeviceAPP
         #endregion
 
         /// <summary>
-        /// Throws KeyNotFoundException when no cookie was stored for that IP, or when the URL does
-        /// not match the pattern.
+        /// Returns null when no cookie was stored for that IP, or when the URL does not match the
+        /// pattern.
         /// </summary>
         public System.Net.Cookie GetCookie(string ipAddress)
         {
-            return cookiesByIp[ExtractIpAddress(ipAddress)];
+            return cookiesByIp.GetValueOrDefault(ExtractIpAddress(ipAddress));
         }
 
         public static string ExtractIpAddress(string input)

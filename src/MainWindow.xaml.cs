@@ -346,11 +346,11 @@ namespace DeviceAPP
 
             ICUDeviceData deviceInfo = await LocalAPIServices.GetSystemAsync(baseURL, _cookieVisitor.GetCookie(baseURL));
 
-            // A failed lookup restarts the app; the InternalError window is created but never
-            // shown.
+            // A failed lookup shows the InternalError window, then restarts the app.
             if (deviceInfo == null)
             {
                 var dialogcookie = new InternalError();
+                dialogcookie.ShowDialog();
                 App.RestartApplication();
             }
             else

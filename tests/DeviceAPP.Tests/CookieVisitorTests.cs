@@ -16,6 +16,7 @@ namespace DeviceAPP.Tests
 
             Assert.True(visitor.validCookie);
             Assert.Equal("abc", visitor.GetCookie("http://10.0.0.7:3000").Value);
+            Assert.Null(visitor.GetCookie("http://10.0.0.5:3000"));
             Assert.Equal("", CookieVisitor.ExtractIpAddress("http://localhost/login"));
         }
     }
