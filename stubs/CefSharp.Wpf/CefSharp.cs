@@ -16,7 +16,6 @@ namespace CefSharp
     {
     }
 
-    [Flags]
     public enum CefEventFlags
     {
     }

@@ -104,6 +104,7 @@ namespace DeviceAPP.Tests
             {
                 string baseUrl = device.Urls.Single();
                 Cookie cookie = await SignIn(baseUrl);
+                // As MainWindow.Reset does first; it also puts the cookie in the services' jar.
                 await LocalAPIServices.GetSystemAsync(baseUrl, cookie);
                 Assert.True(await LocalAPIServices.SetIMSData(baseUrl, new IMSSubscriptionData { username = Email, password = Password, subscription_id = "S-42" }));
 
