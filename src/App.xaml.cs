@@ -100,7 +100,7 @@ namespace DeviceAPP
         /// This method listens on UDP port 5007 for announcements sent to multicast group
         /// 224.1.1.1. Each datagram is read as ASCII, up to 1024 bytes per read.
         /// </summary>
-        private async void StartIpDetection(CancellationToken cancellationToken)
+        private async Task StartIpDetection(CancellationToken cancellationToken)
         {
 
             while (!cancellationToken.IsCancellationRequested)
@@ -188,9 +188,9 @@ namespace DeviceAPP
                 if (ldetectedNetworkDevices != null)
                 {
 
-                    // The loop iterates over a snapshot because entries are removed, on the
-                    // dispatcher, while it is still running.
-                    foreach (var deviceEntry in ldetectedNetworkDevices.ToList())
+                    // The loop iterates over a snapshot, taken on the dispatcher, because entries
+                    // are added and removed there while it is still running.
+                    foreach (var deviceEntry in Application.Current.Dispatcher.Invoke(() => ldetectedNetworkDevices.ToList()))
                     {
                         var ip = deviceEntry.Value[0];
 
@@ -230,6 +230,9 @@ namespace DeviceAPP
                     var localIP = await LocalAPIServices.PingHost("192.168.137.8");
                     try
                     {
+                        // The setup script runs here on the pool thread, so the dialog stays live
+                        // while it runs.
+                        var find = !localIP && RefreshList(icuAdapters);
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             if (localIP)
@@ -242,9 +245,6 @@ namespace DeviceAPP
                             }
                             if (!localIP)
                             {
-                                // RefreshList runs on the UI thread and can block it while the
-                                // external batch script runs.
-                                var find = RefreshList(icuAdapters);
                                 if (find == true)
                                 {
                                     if (!lldia.ContainsKey("Device Connected via USB"))

@@ -51,8 +51,9 @@ namespace DeviceAPP
         public static async Task<ICUDeviceData> GetSystemAsync(string baseUrl, Cookie cookie)
         {
             // The cookie stays in the shared jar after this call and is sent on later requests to
-            // the same host.
-            cookieJar.Add(cookie);
+            // the same host; with no cookie, the request goes with what the jar holds.
+            if (cookie != null)
+                cookieJar.Add(cookie);
             using (var client = GetClient(baseUrl))
             {
                 try
@@ -195,7 +196,8 @@ namespace DeviceAPP
 
         public static async Task<ApiModeCollector> GetApiMode(string baseUrl, Cookie cookie)
         {
-            cookieJar.Add(cookie);
+            if (cookie != null)
+                cookieJar.Add(cookie);
             using (var client = GetClient(baseUrl))
             {
                 try

@@ -23,8 +23,8 @@ namespace DeviceAPP
     {
         #region "Variables Declared" 
         /// <summary>
-        /// Created by ButtonTimer on every qualifying page load; only the last instance is kept, so
-        /// buttonTimerStop can stop just that one.
+        /// Created by ButtonTimer on every qualifying page load; the one before is stopped first, so
+        /// only the last instance runs and buttonTimerStop stops it.
         /// </summary>
         private System.Timers.Timer buttonTimer;
         private static bool debugPresent = Debugger.IsAttached;
@@ -149,6 +149,7 @@ namespace DeviceAPP
         /// </summary>
         public void ButtonTimer()
         {
+            buttonTimerStop();
             buttonTimer = new System.Timers.Timer((1000 * 5));
             buttonTimer.AutoReset = true;
             buttonTimer.Elapsed += DoWork;
@@ -224,7 +225,7 @@ namespace DeviceAPP
                     {
                         cookieManager.VisitAllCookies(_cookieVisitor);
                     }
-                    // A new timer is started each time this branch runs.
+                    // A new timer replaces the last one each time this branch runs.
                     ButtonTimer();
 
                     this.Dispatcher.Invoke(() =>
@@ -342,6 +343,7 @@ namespace DeviceAPP
             {
                 var dialogcookie = new UnauthorisedAccess();
                 dialogcookie.ShowDialog();
+                return;
             }
 
             ICUDeviceData deviceInfo = await LocalAPIServices.GetSystemAsync(baseURL, _cookieVisitor.GetCookie(baseURL));
@@ -370,6 +372,7 @@ namespace DeviceAPP
             {
                 var dialogcookie = new UnauthorisedAccess();
                 dialogcookie.ShowDialog();
+                return;
             }
             ICUDeviceData deviceInfo = await LocalAPIServices.GetSystemAsync(baseURL, _cookieVisitor.GetCookie(baseURL));
 

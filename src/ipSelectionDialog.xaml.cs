@@ -41,9 +41,9 @@ namespace DeviceAPP
 
         private void AnimateDots()
         {
-            // A fresh timer is made on every call without stopping the old one, so repeated calls
-            // leave earlier timers ticking and only the newest is stopped by StopAnimation.
+            // A fresh timer is made on every call; the old one is stopped first, so only one ticks.
             dotCount = 0;
+            dotAnimationTimer?.Stop();
             dotAnimationTimer = new DispatcherTimer();
             dotAnimationTimer.Interval = TimeSpan.FromSeconds(1);
             dotAnimationTimer.Tick += DotAnimationTimer_Tick;
@@ -53,6 +53,7 @@ namespace DeviceAPP
         private void AnimateDots2()
         {
             dotCount = 0;
+            dotAnimationTimer2?.Stop();
             dotAnimationTimer2 = new DispatcherTimer();
             dotAnimationTimer2.Interval = TimeSpan.FromSeconds(1);
             dotAnimationTimer2.Tick += DotAnimationTimer2_Tick;
@@ -165,13 +166,13 @@ namespace DeviceAPP
             {
                 if(ipListBox.SelectedItem != null && ipListBox2.SelectedItem != null)
                 {
-                    noSelectionClick rv = new noSelectionClick();
-                    rv.Show();
+                    doubleSelection ds = new doubleSelection();
+                    ds.Show();
                 }
                 else
                 {
-                    doubleSelection ds = new doubleSelection();
-                    ds.Show();
+                    noSelectionClick rv = new noSelectionClick();
+                    rv.Show();
                 }
 
             }

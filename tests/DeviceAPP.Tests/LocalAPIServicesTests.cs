@@ -130,6 +130,9 @@ namespace DeviceAPP.Tests
             await using (var device = await Start(Device.Build(Loopback)))
             {
                 Assert.Null(await LocalAPIServices.GetSystemAsync(device.Urls.Single(), new Cookie("user_sid", "forged", "/", "127.0.0.1")));
+                // MainWindow's button poll passes null while no session cookie is captured.
+                Assert.Null(await LocalAPIServices.GetApiMode(device.Urls.Single(), null));
+                Assert.Null(await LocalAPIServices.GetSystemAsync(device.Urls.Single(), null));
             }
         }
 
