@@ -32,7 +32,6 @@ namespace DeviceStub
             var app = WebApplication.Create(args);
             var sessions = new ConcurrentDictionary<string, string>();
             string subscriptionValid = "0";
-            JsonElement? subscription = null;
 
             app.MapGet("/login", () => Results.Content(LoginForm, "text/html"));
             app.MapPost("/login", async (HttpContext context) =>
@@ -57,12 +56,10 @@ namespace DeviceStub
             api.MapGet("/apisystem/check_mode", () => new { api_mode = "0" });
             api.MapPost("/device/set_ims_sub", (JsonElement data) =>
             {
-                subscription = data;
                 subscriptionValid = "1";
             });
             api.MapPost("/subscription/reset", (KeyValuePair<string, string>[] ids) =>
             {
-                subscription = null;
                 subscriptionValid = "0";
             });
 
