@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace DeviceAPP
 {
     /// <summary>
-    /// Interaction logic for noselectionclick.xaml
+    /// Interaction logic for doubleSelection.xaml
     /// </summary>
     public partial class doubleSelection : Window
     {
