@@ -109,7 +109,7 @@ namespace DeviceAPP
                 using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
                 {
                     IPAddress localHost = IPAddress.Parse("224.1.1.1");
-                    IPEndPoint ipep = new IPEndPoint(IPAddress.Any, int.Parse("5007"));
+                    IPEndPoint ipep = new IPEndPoint(IPAddress.Any, 5007);
                     // The socket binds to any local address, so announcements arrive on every
                     // interface that joined the group.
                     s.Bind(ipep);

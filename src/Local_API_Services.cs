@@ -110,8 +110,7 @@ namespace DeviceAPP
             {
                 try
                 {
-                    var mill = new StringContent(JsonConvert.SerializeObject(subscriptionData), Encoding.UTF8, "application/json");
-                    var content = new StringContent(await mill.ReadAsStringAsync(), Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(subscriptionData), Encoding.UTF8, "application/json");
                     (await client.PostAsync("/device/set_ims_sub", content))
                             .EnsureSuccessStatusCode();
                     return true;
@@ -145,15 +144,11 @@ namespace DeviceAPP
                     string token = json.SelectToken("access_token").ToString();
 
 
-                    Post e = new Post();
-                    e.Email = post.Email;
-                    e.Password = post.Password;
-
                     Uri newurl = new Uri(SubscriptionURL);
                     // The bearer token is set on this client only after the token request, so the
                     // first request carries no Authorization header.
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-                    var content = new StringContent(JsonConvert.SerializeObject(e), Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(post), Encoding.UTF8, "application/json");
                     var request = client.PostAsync(newurl, content).Result.Content.ReadAsStringAsync().Result;
 
                     var response = JObject.Parse(request);
@@ -180,8 +175,7 @@ namespace DeviceAPP
 
                 try
                 {
-                    var mill = new StringContent(JsonConvert.SerializeObject(Creds), Encoding.UTF8, "application/json");
-                    var content = new StringContent(await mill.ReadAsStringAsync(), Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(Creds), Encoding.UTF8, "application/json");
                     (await client.PostAsync("/subscription/reset", content))
                             .EnsureSuccessStatusCode();
                     return true;

@@ -185,13 +185,13 @@ namespace DeviceAPP
         {
 
             var browser = (ChromiumWebBrowser)sender;
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 // Maps a percentage in Tag to a CEF zoom level: 100 gives 0, 175 gives 1, 25 gives
                 // -1. An empty Tag converts to 0, which gives about -1.33.
                 browser.SetZoomLevel((Convert.ToDouble(browser.Tag) - 100) / 75);// convert
                                                                                  // zoom value
-            }));
+            });
             //only do something is request main URL
             if (e.Frame.IsMain && e.HttpStatusCode == 0)
             {
@@ -303,7 +303,7 @@ namespace DeviceAPP
                         return;
                     // subscription_valid is compared as the text "1"; any other value, including
                     // null, counts as not subscribed.
-                    if (!string.Equals(deviceInfo.subscription_valid, 1.ToString()))
+                    if (!string.Equals(deviceInfo.subscription_valid, "1"))
                     {
                         this.Dispatcher.Invoke(() =>
                         {
@@ -357,7 +357,7 @@ namespace DeviceAPP
             }
             else
             {
-                if (!string.Equals(deviceInfo.subscription_valid, 1.ToString()))
+                if (!string.Equals(deviceInfo.subscription_valid, "1"))
                 {
                     var dialognosub = new SubscriptionInput();
                     dialognosub.ShowDialog();
@@ -385,7 +385,7 @@ namespace DeviceAPP
             {
                 // Resetting needs an active subscription; without one the user sees
                 // NoAccountMessage.
-                if (string.Equals(deviceInfo.subscription_valid, 1.ToString()))
+                if (string.Equals(deviceInfo.subscription_valid, "1"))
                 {
                     var yesReset = new YesOrNo();
                     yesReset.ShowDialog();

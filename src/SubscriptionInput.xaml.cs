@@ -42,7 +42,7 @@ namespace DeviceAPP
                 // Null means the token or subscription request gave no usable subscription ID, so
                 // the same invalid-credentials dialog is shown.
                 var QueryResult = await LocalAPIServices.GetSubscriptionID(Tokenurl, SubscriptionURL, 
-                    new Post{Email = UsernameBox.Text.ToString(),Password = PasswordBox.Password.ToString()} as Post);
+                    new Post{Email = UsernameBox.Text,Password = PasswordBox.Password});
 
                 
 
@@ -57,7 +57,7 @@ namespace DeviceAPP
 
                     // The device stores the same username and password along with the returned
                     // subscription ID.
-                    var sucessset = await LocalAPIServices.SetIMSData(MainWindow.baseURL, new IMSSubscriptionData { username = UsernameBox.Text.ToString(), password = PasswordBox.Password.ToString(), subscription_id = QueryResult });
+                    var sucessset = await LocalAPIServices.SetIMSData(MainWindow.baseURL, new IMSSubscriptionData { username = UsernameBox.Text, password = PasswordBox.Password, subscription_id = QueryResult });
                     if (sucessset) {
                                                
 

@@ -68,7 +68,7 @@ namespace DeviceAPP
         private void StopAnimation2()
         {
             dotAnimationTimer2?.Stop();
-            StatusText = "LAN devices found: " + DetectedIpAddresses.Count().ToString();
+            StatusText = "LAN devices found: " + DetectedIpAddresses.Count;
         }
 
         private void DotAnimationTimer_Tick(object sender, EventArgs e)
@@ -157,8 +157,7 @@ namespace DeviceAPP
                 if (ipListBox2.SelectedItem is KeyValuePair<string, string> selectedPairs)
                 {
                     // Local entries are used as stored, with no scheme or port added.
-                    string selectedIpAddresss = selectedPairs.Value;
-                    SelectedIpAddress = selectedIpAddresss;
+                    SelectedIpAddress = selectedPairs.Value;
                     DialogResult = true;
                 }
             }
@@ -282,8 +281,7 @@ namespace DeviceAPP
             {
                 if (ipListBox2.SelectedItem is KeyValuePair<string, string> selectedPairs)
                 {
-                    string selectedIpAddresss = selectedPairs.Value;
-                    SelectedIpAddress = selectedIpAddresss;
+                    SelectedIpAddress = selectedPairs.Value;
                     DialogResult = true;
                 }
             }

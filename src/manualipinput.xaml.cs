@@ -33,7 +33,7 @@ namespace DeviceAPP
         private async void Button_Click(object sender, RoutedEventArgs e)
         {
             // Condition checking if a valid IP address is entered
-            if (UsernameBox.Text.Length > 0 && IsIPAddress(UsernameBox.Text.ToString()))
+            if (UsernameBox.Text.Length > 0 && IsIPAddress(UsernameBox.Text))
             {
                 try
                 {
@@ -41,7 +41,7 @@ namespace DeviceAPP
                     var check = await LocalAPIServices.PingHost(UsernameBox.Text);
                     if (check)
                     {
-                        manualIP = "http://" + UsernameBox.Text.ToString() + ":3000";
+                        manualIP = "http://" + UsernameBox.Text + ":3000";
                         // Setting DialogResult closes the dialog; getManualIP returns null unless
                         // this line ran.
                         DialogResult = true;
