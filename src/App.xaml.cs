@@ -24,7 +24,7 @@ namespace DeviceAPP
     {
         private IpSelectionDialog ipSelectionDialog;
         private static System.Windows.Threading.Dispatcher mainDispatcher;
-        public Dictionary<string, String> lldia = new Dictionary<string, String>();
+        public Dictionary<string, String> localDetectedDevices = new Dictionary<string, String>();
         public Dictionary<string, List<string>> ldetectedNetworkDevices = new Dictionary<string, List<string>>();
         private CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
         List<ICUIFAdapter> icuAdapters = new List<ICUIFAdapter>();
@@ -108,12 +108,12 @@ namespace DeviceAPP
                 cancellationToken.ThrowIfCancellationRequested();
                 using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
                 {
-                    IPAddress localHost = IPAddress.Parse("224.1.1.1");
+                    IPAddress multicastGroup = IPAddress.Parse("224.1.1.1");
                     IPEndPoint ipep = new IPEndPoint(IPAddress.Any, 5007);
                     // The socket binds to any local address, so announcements arrive on every
                     // interface that joined the group.
                     s.Bind(ipep);
-                    s.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(localHost, IPAddress.Any));
+                    s.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(multicastGroup, IPAddress.Any));
                     byte[] receiveBuffer = new byte[1024];
 
                     while (ipSearch)
@@ -237,28 +237,28 @@ namespace DeviceAPP
                         {
                             if (localIP)
                             {
-                                if (!lldia.ContainsKey("Device Connected via USB"))
+                                if (!localDetectedDevices.ContainsKey("Device Connected via USB"))
                                 {
-                                    lldia.Add("Device Connected via USB", "http://192.168.137.8:3000");
-                                    ipSelectionDialog.UpdateList2(lldia);
+                                    localDetectedDevices.Add("Device Connected via USB", "http://192.168.137.8:3000");
+                                    ipSelectionDialog.UpdateList2(localDetectedDevices);
                                 }
                             }
                             if (!localIP)
                             {
                                 if (find == true)
                                 {
-                                    if (!lldia.ContainsKey("Device Connected via USB"))
+                                    if (!localDetectedDevices.ContainsKey("Device Connected via USB"))
                                     {
-                                        lldia.Add("Device Connected via USB", "http://192.168.137.8:3000");
-                                        ipSelectionDialog.UpdateList2(lldia);
+                                        localDetectedDevices.Add("Device Connected via USB", "http://192.168.137.8:3000");
+                                        ipSelectionDialog.UpdateList2(localDetectedDevices);
                                     }
                                 }
                                 else
                                 {
-                                    if (lldia.ContainsKey("Device Connected via USB"))
+                                    if (localDetectedDevices.ContainsKey("Device Connected via USB"))
                                     {
-                                        lldia.Remove("Device Connected via USB");
-                                        ipSelectionDialog.UpdateList2(lldia);
+                                        localDetectedDevices.Remove("Device Connected via USB");
+                                        ipSelectionDialog.UpdateList2(localDetectedDevices);
                                     }
                                 }
                             }

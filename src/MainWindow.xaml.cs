@@ -351,8 +351,8 @@ namespace DeviceAPP
             // A failed lookup shows the InternalError window, then restarts the app.
             if (deviceInfo == null)
             {
-                var dialogcookie = new InternalError();
-                dialogcookie.ShowDialog();
+                var dialogerror = new InternalError();
+                dialogerror.ShowDialog();
                 App.RestartApplication();
             }
             else

@@ -72,8 +72,8 @@ namespace DeviceAPP
                     {
                         // Reaching here means the credentials were accepted but the device did not
                         // save them, so the fields are kept.
-                        RegInternalError Invalid = new();
-                        Invalid.ShowDialog();
+                        RegInternalError Error = new();
+                        Error.ShowDialog();
                     }
                 }
 

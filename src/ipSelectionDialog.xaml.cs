@@ -24,8 +24,8 @@ namespace DeviceAPP
         /// The local-device list and the LAN list each get their own timer so one search can finish
         /// while the other keeps animating.
         /// </summary>
-        private DispatcherTimer dotAnimationTimer;
-        private DispatcherTimer dotAnimationTimer2;
+        private DispatcherTimer localDotAnimationTimer;
+        private DispatcherTimer lanDotAnimationTimer;
         private string statusText;
         private string statusText2;
         /// <summary>
@@ -39,39 +39,39 @@ namespace DeviceAPP
         public ObservableCollection<KeyValuePair<string, List<string>>> DetectedIpAddresses { get; private set; }
         public ObservableCollection<KeyValuePair<string, string>> LocalDetectedIpAddresses { get; private set; }
 
-        private void AnimateDots()
+        private void AnimateLocalDots()
         {
             // A fresh timer is made on every call; the old one is stopped first, so only one ticks.
             dotCount = 0;
-            dotAnimationTimer?.Stop();
-            dotAnimationTimer = new DispatcherTimer();
-            dotAnimationTimer.Interval = TimeSpan.FromSeconds(1);
-            dotAnimationTimer.Tick += DotAnimationTimer_Tick;
-            dotAnimationTimer.Start();
+            localDotAnimationTimer?.Stop();
+            localDotAnimationTimer = new DispatcherTimer();
+            localDotAnimationTimer.Interval = TimeSpan.FromSeconds(1);
+            localDotAnimationTimer.Tick += LocalDotAnimationTimer_Tick;
+            localDotAnimationTimer.Start();
         }
 
-        private void AnimateDots2()
+        private void AnimateLanDots()
         {
             dotCount = 0;
-            dotAnimationTimer2?.Stop();
-            dotAnimationTimer2 = new DispatcherTimer();
-            dotAnimationTimer2.Interval = TimeSpan.FromSeconds(1);
-            dotAnimationTimer2.Tick += DotAnimationTimer2_Tick;
-            dotAnimationTimer2.Start();
+            lanDotAnimationTimer?.Stop();
+            lanDotAnimationTimer = new DispatcherTimer();
+            lanDotAnimationTimer.Interval = TimeSpan.FromSeconds(1);
+            lanDotAnimationTimer.Tick += LanDotAnimationTimer_Tick;
+            lanDotAnimationTimer.Start();
         }
 
-        private void StopAnimation()
+        private void StopLocalAnimation()
         {
-            dotAnimationTimer?.Stop();
+            localDotAnimationTimer?.Stop();
             StatusText2 = "Local device found";
         }
-        private void StopAnimation2()
+        private void StopLanAnimation()
         {
-            dotAnimationTimer2?.Stop();
+            lanDotAnimationTimer?.Stop();
             StatusText = "LAN devices found: " + DetectedIpAddresses.Count;
         }
 
-        private void DotAnimationTimer_Tick(object sender, EventArgs e)
+        private void LocalDotAnimationTimer_Tick(object sender, EventArgs e)
         {
             if (dotCount >= 3)
             {
@@ -82,7 +82,7 @@ namespace DeviceAPP
             StatusText2 = "Searching for local device" + dots;
             dotCount++;
         }
-        private void DotAnimationTimer2_Tick(object sender, EventArgs e)
+        private void LanDotAnimationTimer_Tick(object sender, EventArgs e)
         {
             if (dotCount >= 3)
             {
@@ -123,15 +123,15 @@ namespace DeviceAPP
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
-        public IpSelectionDialog(Dictionary<string, List<string>> detectedIpAddresses, Dictionary<string,string> ldia)
+        public IpSelectionDialog(Dictionary<string, List<string>> detectedIpAddresses, Dictionary<string,string> localDetectedIpAddresses)
         {
             InitializeComponent();
             // Both lists are copied into observable collections so later UpdateList calls refresh
             // the list boxes without resetting ItemsSource.
             DetectedIpAddresses = new ObservableCollection<KeyValuePair<string, List<string>>>(detectedIpAddresses);
-            LocalDetectedIpAddresses = new ObservableCollection<KeyValuePair<string, string>>(ldia);
-            AnimateDots();
-            AnimateDots2();
+            LocalDetectedIpAddresses = new ObservableCollection<KeyValuePair<string, string>>(localDetectedIpAddresses);
+            AnimateLocalDots();
+            AnimateLanDots();
             ipListBox.ItemsSource = DetectedIpAddresses;
             ipListBox2.ItemsSource = LocalDetectedIpAddresses;
             // Set last so the StatusText bindings resolve against this window; the timers started
@@ -197,11 +197,11 @@ namespace DeviceAPP
             {
                 // Invoke marshals the timer start to the UI thread, since DispatcherTimer ticks on
                 // the dispatcher that created it.
-                Application.Current.Dispatcher.Invoke(() => AnimateDots2());
+                Application.Current.Dispatcher.Invoke(() => AnimateLanDots());
             }
             else
             {
-                Application.Current.Dispatcher.Invoke(() => StopAnimation2());
+                Application.Current.Dispatcher.Invoke(() => StopLanAnimation());
             }
         }
         public async Task UpdateList2(Dictionary<string, string> ipAddresses)
@@ -213,11 +213,11 @@ namespace DeviceAPP
             }
             if (LocalDetectedIpAddresses.Count == 0)
             {
-                Application.Current.Dispatcher.Invoke(() => AnimateDots());
+                Application.Current.Dispatcher.Invoke(() => AnimateLocalDots());
             }
             else
             {
-                Application.Current.Dispatcher.Invoke(() => StopAnimation());
+                Application.Current.Dispatcher.Invoke(() => StopLocalAnimation());
             }
         }
 

@@ -33,15 +33,15 @@ namespace DeviceAPP
         private async void Button_Click(object sender, RoutedEventArgs e)
         {
             // Condition checking if a valid IP address is entered
-            if (UsernameBox.Text.Length > 0 && IsIPAddress(UsernameBox.Text))
+            if (IPAddressBox.Text.Length > 0 && IsIPAddress(IPAddressBox.Text))
             {
                 try
                 {
                     // Any exception from the ping is shown the same way as invalid input.
-                    var check = await LocalAPIServices.PingHost(UsernameBox.Text);
+                    var check = await LocalAPIServices.PingHost(IPAddressBox.Text);
                     if (check)
                     {
-                        manualIP = "http://" + UsernameBox.Text + ":3000";
+                        manualIP = "http://" + IPAddressBox.Text + ":3000";
                         // Setting DialogResult closes the dialog; getManualIP returns null unless
                         // this line ran.
                         DialogResult = true;

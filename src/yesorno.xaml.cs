@@ -26,8 +26,8 @@ namespace DeviceAPP
             // On failure this dialog stays open, so the user can retry or cancel.
             if (!setsuccess)
             {
-                InternalError Cancel = new InternalError();
-                Cancel.ShowDialog();
+                InternalError Error = new InternalError();
+                Error.ShowDialog();
             }
             else
             {
