@@ -8,7 +8,6 @@ namespace DeviceAPP
     using System.Threading.Tasks;
     using Newtonsoft.Json;
     using System.Net.NetworkInformation;
-    using Microsoft.VisualBasic;
     using Newtonsoft.Json.Linq;
     using System.Collections.Generic;
     using System.Windows.Markup;

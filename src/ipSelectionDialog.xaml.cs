@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static System.Collections.Specialized.BitVector32;
-using static DeviceAPP.LocalAPIServices;
 using Newtonsoft.Json;
 using System.Windows.Data;
 using System.ComponentModel;
